@@ -140,7 +140,7 @@ namespace XbasePagePublisher
 		{
 			loaddata();
 			cmd.Delete(Current,"ID='" +Current.ID+"'");
-			conn.FlushData();
+			conn.DisConnect();
 			Session["state"]="Authed";
 			Response.Redirect("default.aspx?ID="+Current.ID);
 		}
@@ -191,7 +191,7 @@ namespace XbasePagePublisher
 				page.Text=PostText.Text;
 				page.EditDate=page.PostDate;
 				cmd.Insert(page);
-				conn.FlushData();
+				conn.DisConnect();
 				Session["state"]="Authed";
 				Response.Redirect("default.aspx?ID="+page.ID);
 			}
@@ -200,7 +200,7 @@ namespace XbasePagePublisher
 				Current.Text=PostText.Text;
 				Current.Title=edittitle.Text;
 				cmd.Update(Current,"ID='"+Current.ID+"'");
-				conn.FlushData();
+				conn.DisConnect();
 				Session["state"]="Authed";
 				Response.Redirect("default.aspx?ID="+Current.ID);
 			}

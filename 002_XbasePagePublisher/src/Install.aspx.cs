@@ -66,7 +66,7 @@ namespace XbasePagePublisher
 			a.AdminPassword=System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile("admin","sha1");
 			cmd.Create(a);
 			cmd.Insert(a);
-			conn.FlushData();
+			conn.DisConnect();
 			Response.Redirect("Default.aspx");
 		}
 	}

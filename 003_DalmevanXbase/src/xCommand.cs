@@ -147,12 +147,22 @@ namespace Dalmevan.Xbase
         {
             lock (this)
             {
-                object[] result;
-                DataRow[] drs = Common.FindRow(this.db.DATA, target, Sort, Query);
-                result = new object[drs.Length];
-                for (int i = 0; i < drs.Length; i++)
-                    result[i] = Common.RowToObject(drs[i], target);
-                return result;
+                try
+                {
+                    this.db.Join(System.Threading.Thread.CurrentThread);
+                    object[] result;
+                    DataRow[] drs = Common.FindRow(this.db.DATA, target, Sort, Query);
+                    result = new object[drs.Length];
+                    for (int i = 0; i < drs.Length; i++)
+                        result[i] = Common.RowToObject(drs[i], target);
+                    this.db.Goout();
+                    return result;
+                }
+                catch (Exception e)
+                {
+                    this.db.Goout();
+                    throw (e);
+                }
             }
         }
 

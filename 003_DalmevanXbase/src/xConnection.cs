@@ -74,7 +74,9 @@ namespace Dalmevan.Xbase
         [Category("提交事务")]
         public void Commit()
         {
-            // The store is released and the monitor exited only after the commit returns.
+            // The store is joined again, since every xCommand call ends with Goout. It is released
+            // and the monitor exited only after the commit returns.
+            DB.Join(System.Threading.Thread.CurrentThread);
             DB.Commit();
             DB.Goout();
             System.Threading.Monitor.Exit(this);
@@ -84,6 +86,7 @@ namespace Dalmevan.Xbase
         {
             try
             {
+                DB.Join(System.Threading.Thread.CurrentThread);
                 DB.RollBack();
                 this.DB.Goout();
                 System.Threading.Monitor.Exit(this);

@@ -117,9 +117,10 @@ namespace Dalmevan.Xbase.Core
                 lock (this)
                 {
                     SaveT = new Thread(WriteData);
-                    // The save runs in the background and Flush returns before the file is
-                    // written.
+                    // The save runs on its own thread, and Flush waits for it, so the file is
+                    // written before the store changes again or another save starts.
                     SaveT.Start();
+                    SaveT.Join();
                 }
             }
         }
@@ -140,7 +141,8 @@ namespace Dalmevan.Xbase.Core
             lock (this)
             {
                 DBpath = Dbpath;
-                // Data is reused, and the new file is read into the DataSet already loaded.
+                // A new DataSet is made, so only the new file's tables and rows are loaded.
+                Data = new DataSet();
                 Data.ReadXml(Dbpath);
             }
         }
