@@ -142,7 +142,7 @@ namespace XbasePagePublisher
 			cmd.Delete(Current,"ID='" +Current.ID+"'");
 			conn.DisConnect();
 			Session["state"]="Authed";
-			Response.Redirect("default.aspx?ID="+Current.ID);
+			Response.Redirect("Default.aspx?ID="+Current.ID);
 		}
 
 		private void LinkButton1_Click(object sender, EventArgs e)
@@ -193,7 +193,7 @@ namespace XbasePagePublisher
 				cmd.Insert(page);
 				conn.DisConnect();
 				Session["state"]="Authed";
-				Response.Redirect("default.aspx?ID="+page.ID);
+				Response.Redirect("Default.aspx?ID="+page.ID);
 			}
 			else
 			{
@@ -202,7 +202,7 @@ namespace XbasePagePublisher
 				cmd.Update(Current,"ID='"+Current.ID+"'");
 				conn.DisConnect();
 				Session["state"]="Authed";
-				Response.Redirect("default.aspx?ID="+Current.ID);
+				Response.Redirect("Default.aspx?ID="+Current.ID);
 			}
 		}
 		protected System.Web.UI.WebControls.LinkButton LinkButton1;

@@ -24,7 +24,7 @@ namespace XbasePagePublisher
 				string path=Server.MapPath(System.Configuration.ConfigurationSettings.AppSettings["dbpath"]);
 				if(System.IO.File.Exists(path))
 				{					
-					RegisterStartupScript("","<h1>Install is disabled!</h1>");
+					Response.Write("<h1>Install is disabled!</h1>");
 					Response.End();
 				}				
 			}

@@ -53,7 +53,7 @@ namespace XbasePagePublisher
 			this.ViewState["c"]=int.Parse(this.ViewState["c"].ToString())+1;
 			if(int.Parse(this.ViewState["c"].ToString())>3)
 			{
-				RegisterStartupScript("Error","超过尝试的次数，你的IP将被记录！");//Ìø×ªµÄ  Î¢ÈíÌáÊ¾  
+				Response.Write("超过尝试的次数，你的IP将被记录！");//Ìø×ªµÄ  Î¢ÈíÌáÊ¾  
 				Response.End();
 			}
 			
@@ -67,7 +67,7 @@ namespace XbasePagePublisher
 					if(((Admin)admins[0]).AdminPassword.Equals(FormsAuthentication.HashPasswordForStoringInConfigFile(Password.Text,"sha1")))
 					{
                         Session["admin"]=true;
-						Response.Redirect("default.aspx");
+						Response.Redirect("Default.aspx");
 					}
 					else
 						RegisterStartupScript("Error","密码错误！");//Ìø×ªµÄ  Î¢ÈíÌáÊ¾
