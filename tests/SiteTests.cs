@@ -19,6 +19,7 @@ public class SiteTests
         {
             Assert.Equal("/Install.aspx", site.Get("Default.aspx").Headers.Location.OriginalString);
             site.Get("Install.aspx");
+            string form = site.Body;
             HttpResponseMessage r = site.Post("Install.aspx", "Button1", "Install");
             Assert.Equal("/Default.aspx", r.Headers.Location.OriginalString);
             Assert.Empty(IDs(site));
@@ -27,6 +28,14 @@ public class SiteTests
             site.Get("Install.aspx");
             Assert.Contains("Install is disabled!", site.Body);
             Assert.Equal(HttpStatusCode.Forbidden, site.Get("App_Data/xbase.xml").StatusCode);
+
+            // The install form posted once more, as a second click does, keeps the pages.
+            site.LogIn("admin", "admin");
+            string id = site.NewPage("Home", "home");
+            site.Body = form;
+            site.Post("Install.aspx", "Button1", "Install");
+            Assert.Contains("Install is disabled!", site.Body);
+            Assert.Equal(new[] { id }, IDs(site));
         }
     }
 
@@ -40,13 +49,15 @@ public class SiteTests
             Assert.Contains("密码错误！", site.Body);
             site.Post("TakeMehere.aspx", "admin", "nobody", "Password", "admin", "Button1", "Log in");
             Assert.Contains("该用户不存在！", site.Body);
-            site.Post("TakeMehere.aspx", "admin", "admin", "Password", "wrong", "Button1", "Log in");
-            site.Post("TakeMehere.aspx", "admin", "admin", "Password", "admin", "Button1", "Log in");
-            Assert.Equal("超过尝试的次数，你的IP将被记录！", site.Body);
-
-            Assert.Equal("/Default.aspx", site.LogIn("admin", "admin").Headers.Location.OriginalString);
+            Assert.Equal("/Default.aspx", site.Post("TakeMehere.aspx", "admin", "admin", "Password", "admin", "Button1", "Log in").Headers.Location.OriginalString);
             site.Get("Default.aspx");
             Assert.Contains("id=\"ControlPannel\"", site.Body);
+
+            // The fourth try in the session is refused, and loading the page again does not start over.
+            site.LogIn("admin", "wrong");
+            Assert.Equal("超过尝试的次数，你的IP将被记录！", site.Body);
+            site.LogIn("admin", "admin");
+            Assert.Equal("超过尝试的次数，你的IP将被记录！", site.Body);
         }
     }
 

@@ -55,6 +55,9 @@ public class XbaseTests : IDisposable
 
         cmd.Delete(new xPage(), "Title='B'");
         Assert.Equal(new[] { "C" }, Titles());
+
+        cmd.Insert(new xPage { Title = "D" });
+        Assert.Null(((xPage)cmd.Select("Title='D'", "", new xPage())[0]).Text);
     }
 
     [Fact]

@@ -139,6 +139,8 @@ namespace XbasePagePublisher
 		private void ImageButton3_Click(object sender, System.Web.UI.ImageClickEventArgs e)
 		{
 			loaddata();
+			if(Current==null)
+				return;
 			cmd.Delete(Current,"ID='" +Current.ID+"'");
 			conn.DisConnect();
 			Session["state"]="Authed";
@@ -195,7 +197,7 @@ namespace XbasePagePublisher
 				Session["state"]="Authed";
 				Response.Redirect("Default.aspx?ID="+page.ID);
 			}
-			else
+			else if(Current!=null)
 			{
 				Current.Text=PostText.Text;
 				Current.Title=edittitle.Text;

@@ -19,15 +19,12 @@ namespace XbasePagePublisher
 
 		private void Page_Load(object sender, System.EventArgs e)
 		{
-			if(!IsPostBack)
-			{
-				string path=Server.MapPath(System.Configuration.ConfigurationSettings.AppSettings["dbpath"]);
-				if(System.IO.File.Exists(path))
-				{					
-					Response.Write("<h1>Install is disabled!</h1>");
-					Response.End();
-				}				
-			}
+			string path=Server.MapPath(System.Configuration.ConfigurationSettings.AppSettings["dbpath"]);
+			if(System.IO.File.Exists(path))
+			{					
+				Response.Write("<h1>Install is disabled!</h1>");
+				Response.End();
+			}				
 		}
 
 		#region Web Form Designer generated code

@@ -22,8 +22,8 @@ namespace XbasePagePublisher
 
 		private void Page_Load(object sender, System.EventArgs e)
 		{
-			if(!IsPostBack||this.ViewState["c"]==null)
-				this.ViewState["c"]=0;
+			if(Session["c"]==null)
+				Session["c"]=0;
 		}
 
 		#region Web Form Designer generated code
@@ -50,8 +50,8 @@ namespace XbasePagePublisher
 		protected xCommand cmd;
 		private void Button1_Click(object sender, System.EventArgs e)
 		{
-			this.ViewState["c"]=int.Parse(this.ViewState["c"].ToString())+1;
-			if(int.Parse(this.ViewState["c"].ToString())>3)
+			Session["c"]=int.Parse(Session["c"].ToString())+1;
+			if(int.Parse(Session["c"].ToString())>3)
 			{
 				Response.Write("超过尝试的次数，你的IP将被记录！");//Ìø×ªµÄ  Î¢ÈíÌáÊ¾  
 				Response.End();

@@ -158,10 +158,10 @@ namespace Dalmevan.Xbase.Core
             for (int i = 0; i < properties.Length; i++)
             {
                 // Each property is read from the column of the same name. A column that is missing
-                // throws, and a row value that cannot be assigned to the property type makes
-                // SetValue throw.
+                // throws, a null column value sets the property to null (or its type's default),
+                // and a row value that cannot be assigned to the property type makes SetValue throw.
                 object temp = Row[properties[i].Name];
-                properties[i].SetValue(returnObject,temp,new object[0]);
+                properties[i].SetValue(returnObject,temp==DBNull.Value?null:temp,new object[0]);
             }
 
             return returnObject;

@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Threading;
 using System.IO;
+using System.Runtime.CompilerServices;
 
 namespace Dalmevan.Xbase.Core
 {
@@ -84,6 +85,7 @@ namespace Dalmevan.Xbase.Core
         /// <summary>
         /// Class Factory to return database or create one.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static XDB GetDB(string DBPath)
         {
             if (db != null)
