@@ -22,7 +22,7 @@ class Site : IDisposable
 
     public Site()
     {
-        Copy(Path.Combine(top, "002_XbasePagePublisher/src"), root);
+        Copy(Path.Combine(top, "XbasePagePublisher/src"), root);
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         int port = ((IPEndPoint)listener.LocalEndpoint).Port;
