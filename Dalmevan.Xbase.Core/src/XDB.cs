@@ -166,7 +166,7 @@ namespace Dalmevan.Xbase.Core
                     /* 5 Minute Max Age to avoid conflicting writes
                        to disk by controller rest of this program does
                        its thing in the meantime. */
-                    if (now > old.AddMinutes((double)5))
+                    if (now > old.AddMinutes(5))
                         Flush();
                 }    
             }
