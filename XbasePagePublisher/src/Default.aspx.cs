@@ -40,7 +40,7 @@ namespace XbasePagePublisher
 			if(Session["admin"]!=null)
 			{
 				admin=true;
-				Session["state"]="Authed";
+				Session[Controler.PageStateKey]="Authed";
 			}
 			if(Request.QueryString["ID"]!=null)
 				this.pageid=Request.QueryString["ID"];
@@ -122,7 +122,7 @@ namespace XbasePagePublisher
 
 		private void ImageButton1_Click(object sender, System.Web.UI.ImageClickEventArgs e)
 		{
-			Session["state"]="Edit";
+			Session[Controler.PageStateKey]="Edit";
 			edittitle.Text="";
 			this.PostText.Text="";
 			Session["Mode"]="new";
@@ -131,7 +131,7 @@ namespace XbasePagePublisher
 
 		private void ImageButton2_Click(object sender, System.Web.UI.ImageClickEventArgs e)
 		{
-			Session["state"]="Edit";
+			Session[Controler.PageStateKey]="Edit";
             Session["Mode"]="old";
 			ctrl.SetPageState();
 		}
@@ -143,7 +143,7 @@ namespace XbasePagePublisher
 				return;
 			cmd.Delete(Current,"ID='" +Current.ID+"'");
 			conn.DisConnect();
-			Session["state"]="Authed";
+			Session[Controler.PageStateKey]="Authed";
 			Response.Redirect("Default.aspx?ID="+Current.ID);
 		}
 
@@ -194,7 +194,7 @@ namespace XbasePagePublisher
 				page.EditDate=page.PostDate;
 				cmd.Insert(page);
 				conn.DisConnect();
-				Session["state"]="Authed";
+				Session[Controler.PageStateKey]="Authed";
 				Response.Redirect("Default.aspx?ID="+page.ID);
 			}
 			else if(Current!=null)
@@ -203,7 +203,7 @@ namespace XbasePagePublisher
 				Current.Title=edittitle.Text;
 				cmd.Update(Current,"ID='"+Current.ID+"'");
 				conn.DisConnect();
-				Session["state"]="Authed";
+				Session[Controler.PageStateKey]="Authed";
 				Response.Redirect("Default.aspx?ID="+Current.ID);
 			}
 		}
